@@ -85,7 +85,7 @@ namespace StyleCopRunner
                 return;
             }
 
-            StyleCopConsole console = new StyleCopConsole(code, false, null, null, true);
+            StyleCopConsole console = new StyleCopConsole(settingsPath, false, null, null, true);
             CodeProject project = new CodeProject(0, string.Empty, new Configuration(null));
             try
             {
