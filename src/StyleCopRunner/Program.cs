@@ -74,10 +74,10 @@ namespace StyleCopRunner
                     return;
             }
 
-            string code;
+            string settingsText;
             try
             {
-                code = File.ReadAllText(settingsPath);
+                settingsText = File.ReadAllText(settingsPath);
             }
             catch (Exception ex)
             {
